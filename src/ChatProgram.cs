@@ -279,7 +279,10 @@ public class ChatProgram : MonoBehaviour
 
             ResetAnswers();
 
-            ShowChat(currentContact);
+            // Clearing the contact lets ShowChat replay the chat and go on past the answer.
+            string contact = currentContact;
+            currentContact = "";
+            ShowChat(contact);
 
         });
         ShowAnswers();

@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using SerializableData;
 
 public class DashP2Extension : MonoBehaviour
 {

@@ -1,3 +1,4 @@
+using SerializableData;
 using System.Collections.Generic;
 [System.Serializable]
 public class MonitoringJSQueryData

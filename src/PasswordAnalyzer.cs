@@ -36,7 +36,7 @@ public class PasswordAnalyzer : MonoBehaviour
         // surfaces as an exception rather than as -1.
         using (WebClient wc = new WebClient())
         {
-            result = wc.DownloadString("https://api.pwnedpasswords.com/range/" + hash.Substring(0, 5));
+            result = wc.DownloadString(GameConfiguration.GameSettings.GameConfig.PWNED_PASSWORDS_RANGE_URL + hash.Substring(0, 5));
             Debug.Log("HIBP: " + result);
         }
         if (result.Equals(""))

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MessageLibrary;
-using SharedMemory;
 using UnityEngine.Networking;
-using SimpleJSON;
 using TMPro;
 
 /// <summary>

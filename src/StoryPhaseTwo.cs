@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using SerializableData;
 
 public class StoryPhaseTwo : MonoBehaviour
 {

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MessageLibrary;
-using SharedMemory;
 using UnityEngine.Networking;
 using TMPro;
 

@@ -35,6 +35,9 @@ namespace GameConfiguration
         public string COLOR_WHITE = "#FFFFFF";
         public string COLOR_BLACK = "#000000";
 
+        // Password check: range address of the pwned-passwords API, the first five SHA-1 hex digits are appended.
+        public string PWNED_PASSWORDS_RANGE_URL = "https://api.pwnedpasswords.com/range/";
+
 
         // General Game Settings
 
