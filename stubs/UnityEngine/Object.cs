@@ -95,15 +95,16 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
-        /// <summary>The object itself first, then its children depth first; inactive objects are skipped.</summary>
+        /// <summary>The object itself (always searched), then its children depth first; inactive children
+        /// are skipped.</summary>
         public T[] GetComponentsInChildren<T>()
         {
             List<T> found = new List<T>();
             void Collect(GameObject go)
             {
-                if (!go.activeInHierarchy) return;
                 found.AddRange(go.components.OfType<T>());
-                foreach (Transform child in go.transform.children) Collect(child.gameObject);
+                foreach (Transform child in go.transform.children)
+                    if (child.gameObject.activeSelf) Collect(child.gameObject);
             }
             Collect(this);
             return found.ToArray();

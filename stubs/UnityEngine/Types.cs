@@ -111,14 +111,16 @@ namespace UnityEngine
 
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
-        public static string persistentDataPath { get; set; } =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game");
+        private static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PictureIT");
+
+        /// <summary>A folder that exists, as Unity creates it.</summary>
+        public static string persistentDataPath { get => Directory.CreateDirectory(dataPath).FullName; set => dataPath = value; }
 
         public static void Quit() => quitting?.Invoke();
 
         internal static void Log(LogType type, string message, string stackTrace = "")
         {
-            Console.Error.WriteLine(type == LogType.Log ? message : $"{type}: {message}");
+            Console.Error.WriteLine((type == LogType.Log ? message : $"{type}: {message}") + (string.IsNullOrEmpty(stackTrace) ? "" : "\n" + stackTrace));
             logMessageReceived?.Invoke(message, stackTrace, type);
         }
     }
