@@ -113,7 +113,7 @@ public class DashP1Extension : MonoBehaviour
         }
 
         // check if some solutions are not yet displayed
-        if (transform.Find("UIElements/Decisions").childCount - 1 < storyManager.CurrentProblem.solutions.Length)
+        if (System.Array.FindAll(storyManager.CurrentProblem.solutions, s => transform.Find("UIElements/Decisions/" + s.id + "_Button")).Length < storyManager.CurrentProblem.solutions.Length)
         {
             moreToUncoverIndicator.SetActive(true);
             // Moving the indicator to the last sibling keeps it after the newest button in the

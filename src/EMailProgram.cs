@@ -107,9 +107,8 @@ public class EMailProgram : MonoBehaviour
     /// <param name="allowDuplicate">Adds this email to the inbox even if it is already there if set to true.</param>
     void ReceiveEmail(EmailMessage mail, bool allowDuplicate = false)
     {
-        // Contains compares references, so a mail moved to Spam is not in Inbox and can be
-        // received again.
-        if (!allowDuplicate && Inbox.Contains(mail))
+        // Contains compares references; a mail moved to Spam counts as received too.
+        if (!allowDuplicate && (Inbox.Contains(mail) || Spam.Contains(mail)))
         {
             Debug.LogWarning("Trying to receive an email that is already present in Inbox.");
             return;

@@ -87,6 +87,7 @@ public class StoryPhaseOne : MonoBehaviour
                     try
                     {
                         SolutionNodes.Add(solution.id, solution);
+                        solution.solutionRevealed = solution.solutionInitiallyRevealed;
                     } catch(ArgumentException)
                     {
                         Debug.LogError("Duplicate Solution " + solution.id);

@@ -108,10 +108,10 @@ public class StoryPhaseTwo : MonoBehaviour
     {
         get
         {
-            // Seconds between two user changes. Both operands may be ints, in which case this is
-            // integer division and a zero UsersPerCycle throws; as floats it gives infinity, and
-            // the countdown never reaches zero.
-            return GameConfiguration.GameSettings.GameConfig.CYCLE_LENGTH / UsersPerCycle;
+            // Seconds between two user changes; a negative rate spaces them like a positive one.
+            // Both operands may be ints, in which case this is integer division and a zero
+            // UsersPerCycle throws; as floats it gives infinity, and the countdown never reaches zero.
+            return GameConfiguration.GameSettings.GameConfig.CYCLE_LENGTH / Mathf.Abs(UsersPerCycle);
         }
     }
     public bool TimePaused 
@@ -492,6 +492,11 @@ public class StoryPhaseTwo : MonoBehaviour
             {
                 buttonObj.GetComponentInChildren<TextMeshProUGUI>().text += $"\n({response.costMoney}€)";
                 buttonObj.GetComponent<Button>().onClick.AddListener(delegate {
+                    // The pause state is restored before the response, so a DEFEAT or VICTORY it
+                    // applies keeps the game paused.
+                    PauseTime(timePausedBeforePopup);
+                    if (incident.noNewUsersWhilePending)
+                        usersCanJoin = true;
                     money -= response.costMoney;
 
                     if (response.costTime > 0)
@@ -509,7 +514,6 @@ public class StoryPhaseTwo : MonoBehaviour
                     timersToRemove.AddRange(activeTimers.FindAll (x => x.data == (Incident) incident && x.type == TimerObjectType.PENDING_INCIDENT));
 
                     Destroy(dialog);
-                    PauseTime(timePausedBeforePopup);
                 });
             }
         }
@@ -1057,9 +1061,8 @@ public class StoryPhaseTwo : MonoBehaviour
 
             float randomNum = 1.0f - UnityEngine.Random.value;        //returns a value [0,1) but we want to make it (0,1]
 
-            // This returns true when a uniform draw is at least the probability. A probability of
-            // 0.3 therefore passes about 70 % of the time.
-            return 1.0f - randomNum >= prereq.probability;            //is probability still higher, now that it is inverted to include only values (0,1]?
+            // A probability of 0.3 passes about 30 % of the time.
+            return prereq.probability >= randomNum;            //is probability still higher, now that it is inverted to include only values (0,1]?
         }
 
         allIncidents = JsonUtility.FromJson<Incidents>(Helper.ReadStreamingAssetFile(GameConfiguration.GameSettings.GameConfig.PATH_P2_STORY, true)); 

@@ -60,6 +60,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static int Abs(int value) => Math.Abs(value);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
