@@ -12,20 +12,6 @@ public class BrowserTests
         "[Bewertungen_Button] Bewertungen", "WebBrowser: Seite Websites/startpage.html",
     };
 
-    /// <summary>Takes a solution through the task list as the player does.</summary>
-    private static void Decide(Game game, string solutionId)
-    {
-        // The task list slides in after a decision; closed, it opens with its taskbar button.
-        if (!game.Show().Contains("[" + solutionId + "_Button]")) game.Wait(1.1f);
-        if (!game.Show().Contains("[" + solutionId + "_Button]"))
-        {
-            game.Click("Aufgaben");
-            game.Wait(1.1f);
-        }
-        game.Click(solutionId + "_Button");
-        game.Click("Yes_Button");
-    }
-
     /// <summary>What the Player lists, without the numbers.</summary>
     private static string[] Lines(Game game) =>
         game.Show().Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(l => l.Substring(l.IndexOf(". ") + 2)).ToArray();
@@ -79,10 +65,10 @@ public class BrowserTests
         using (Game game = Game.Started())
         {
             Game.Global<ProgramSupervisor>().Browser.websites["Servicemodelle"].revealed = true;
-            Decide(game, "S_Select_Provider_Meso");
+            game.Decide("S_Select_Provider_Meso");
             game.Click("Browser_Button");
             Assert.DoesNotContain("[Servicemodelle_Button]", game.Show());
-            Decide(game, "S_Find_Hosting_Model_Provider");
+            game.Decide("S_Find_Hosting_Model_Provider");
             game.Click("Browser_Button");
             Assert.Contains("[Servicemodelle_Button] Servicemodelle", game.Show());
             game.Click("Servicemodelle_Button");
@@ -142,8 +128,8 @@ public class BrowserTests
     {
         using (Game game = Game.Started())
         {
-            Decide(game, "S_Select_Provider_Meso");
-            Decide(game, model);
+            game.Decide("S_Select_Provider_Meso");
+            game.Decide(model);
             Assert.Contains("Title: " + title, game.Show());
             game.Wait(6f);
             game.Click("Phase2Button");

@@ -6,20 +6,6 @@ using Xunit;
 
 public class ChatTests
 {
-    /// <summary>Takes a solution through the task list as the player does.</summary>
-    private static void Decide(Game game, string solutionId)
-    {
-        // The task list slides in after a decision; closed, it opens with its taskbar button.
-        if (!game.Show().Contains("[" + solutionId + "_Button]")) game.Wait(1.1f);
-        if (!game.Show().Contains("[" + solutionId + "_Button]"))
-        {
-            game.Click("Aufgaben");
-            game.Wait(1.1f);
-        }
-        game.Click(solutionId + "_Button");
-        game.Click("Yes_Button");
-    }
-
     private static string[] Contacts(Game game) =>
         game.Show().Split('\n').Where(l => l.Contains("[ContactButton(Clone)]")).Select(l => l.Substring(l.IndexOf(']') + 2)).ToArray();
 
@@ -60,7 +46,7 @@ public class ChatTests
     {
         using (Game game = Game.Started())
         {
-            Decide(game, "S_Select_Provider_Meso");
+            game.Decide("S_Select_Provider_Meso");
             game.Click("Chat_Button");
             game.Click("Julia Sommer");
             Assert.Contains("Text: Worauf sollen wir beim Budget achten?", game.Show());
@@ -100,13 +86,13 @@ public class ChatTests
         using (Game game = Game.Started())
         {
             AudioSource chatSound = Array.Find(Game.Global<AudioManager>().sounds, s => s.name == "ChatNotification").source;
-            Decide(game, "S_Select_Provider_Meso");
+            game.Decide("S_Select_Provider_Meso");
             // The mail sound is exclusive: the chat sound follows it.
             game.Wait(0.7f);
             Assert.True(chatSound.isPlaying);
             Assert.Contains("[Chat_Button] 2\n", game.Show());
 
-            Decide(game, "S_Find_Hosting_Model_Cloud");
+            game.Decide("S_Find_Hosting_Model_Cloud");
             game.Click("Chat_Button");
             Assert.Equal(new[] { "Lukas Brandt" }, Contacts(game));
             Assert.Equal("Lukas Brandt", Contact("Lukas Brandt").Find("Picture").GetComponent<Image>().sprite.name);
@@ -124,9 +110,9 @@ public class ChatTests
     {
         using (Game game = Game.Started())
         {
-            Decide(game, "S_Select_Provider_Meso");
-            Decide(game, model);
-            Decide(game, variant);
+            game.Decide("S_Select_Provider_Meso");
+            game.Decide(model);
+            game.Decide(variant);
             game.Click("Chat_Button");
             Assert.Equal(contacts, Contacts(game));
             Assert.Empty(game.Errors);

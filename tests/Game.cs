@@ -50,6 +50,27 @@ public sealed class Game : IDisposable
 
     public void Wait(float seconds) => Commands.Wait(seconds);
 
+    /// <summary>Clicks the listed line that holds the text, by its number, as with the Player's "click N".</summary>
+    public void ClickLine(string text)
+    {
+        string line = Show().Split('\n').First(l => l.Contains(text));
+        Click(line.Substring(0, line.IndexOf('.')));
+    }
+
+    /// <summary>Takes a solution through the task list as the player does.</summary>
+    public void Decide(string solutionId)
+    {
+        // The task list slides in after a decision; closed, it opens with its taskbar button.
+        if (!Show().Contains("[" + solutionId + "_Button]")) Wait(1.1f);
+        if (!Show().Contains("[" + solutionId + "_Button]"))
+        {
+            Click("Aufgaben");
+            Wait(1.1f);
+        }
+        Click(solutionId + "_Button");
+        Click("Yes_Button");
+    }
+
     /// <summary>The start: settings, story, the first second with the loading screen, start screen closed.</summary>
     public static Game Started()
     {

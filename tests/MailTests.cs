@@ -6,27 +6,6 @@ using Xunit;
 
 public class MailTests
 {
-    /// <summary>Takes a solution through the task list as the player does.</summary>
-    private static void Decide(Game game, string solutionId)
-    {
-        // The task list slides in after a decision; closed, it opens with its taskbar button.
-        if (!game.Show().Contains("[" + solutionId + "_Button]")) game.Wait(1.1f);
-        if (!game.Show().Contains("[" + solutionId + "_Button]"))
-        {
-            game.Click("Aufgaben");
-            game.Wait(1.1f);
-        }
-        game.Click(solutionId + "_Button");
-        game.Click("Yes_Button");
-    }
-
-    /// <summary>Clicks the listed line that holds the text, by its number, as with the Player's "click N".</summary>
-    private static void ClickLine(Game game, string text)
-    {
-        string line = game.Show().Split('\n').First(l => l.Contains(text));
-        game.Click(line.Substring(0, line.IndexOf('.')));
-    }
-
     private static string[] MailList(Game game) =>
         game.Show().Split('\n').Where(l => l.Contains("[EMailEntry(Clone)]")).Select(l => l.Substring(l.IndexOf(']') + 2)).ToArray();
 
@@ -44,7 +23,7 @@ public class MailTests
                 "Sie haben gewonnen!!! | 18.08.2025,  03:12 | Von: Gewinnspiel-Team",
             }, MailList(game));
 
-            ClickLine(game, "Tipp: FCorp");
+            game.ClickLine("Tipp: FCorp");
             string shown = game.Show();
             Assert.Contains("Header: Tipp: FCorp", shown);
             Assert.Contains("From: Von: Jonas Lindner", shown);
@@ -67,7 +46,7 @@ public class MailTests
             Assert.Empty(MailList(game));
 
             game.Click("Posteingang");
-            ClickLine(game, "Willkommen bei PictureIT");
+            game.ClickLine("Willkommen bei PictureIT");
             game.Click("BackButton");
             game.Click("GeleseneAusblenden");
             Assert.Equal(new[] { "Sie haben gewonnen!!! | 18.08.2025,  03:12 | Von: Gewinnspiel-Team" }, MailList(game));
@@ -86,7 +65,7 @@ public class MailTests
             AudioSource mailSound = Array.Find(Game.Global<AudioManager>().sounds, s => s.name == "EMailNotification").source;
             game.Wait(0.5f);
             Assert.False(mailSound.isPlaying);
-            Decide(game, "S_Select_Provider_Meso");
+            game.Decide("S_Select_Provider_Meso");
             Assert.True(mailSound.isPlaying);
             game.Click("E-Mail_Button");
             // The first node's mails stay once; the Green Hills mail needs its solution.
@@ -94,20 +73,20 @@ public class MailTests
                 MailList(game).Select(m => m.Split(" | ")[0]));
             Assert.Contains("[E-Mail_Button] 4", game.Show());
 
-            Decide(game, "S_Find_Hosting_Model_Provider");
+            game.Decide("S_Find_Hosting_Model_Provider");
             game.Click("Browser_Button");
             Assert.DoesNotContain("[Servicemodelle_Button]", game.Show());
             game.Click("E-Mail_Button");
-            ClickLine(game, "Servicemodelle beim Provider");
+            game.ClickLine("Servicemodelle beim Provider");
             game.Click("Browser_Button");
             Assert.Contains("[Servicemodelle_Button] Servicemodelle", game.Show());
 
-            Decide(game, "S_Hosting_Provider_Service_Model_Shared");
+            game.Decide("S_Hosting_Provider_Service_Model_Shared");
             game.Click("E-Mail_Button");
             Assert.Equal("Sicherheit geht vor", MailList(game)[0].Split(" | ")[0]);
             Assert.DoesNotContain(MailList(game), m => m.StartsWith("Wir sind online!"));
 
-            Decide(game, "S_Security_Check_Select_Contractor_Self");
+            game.Decide("S_Security_Check_Select_Contractor_Self");
             game.Click("E-Mail_Button");
             Assert.Equal("Wir sind online! | 22.08.2025,  09:00 | Von: Jonas Lindner", MailList(game)[0]);
             Assert.Equal(7, MailList(game).Length);
@@ -122,7 +101,7 @@ public class MailTests
     {
         using (Game game = Game.Started())
         {
-            Decide(game, solutionId);
+            game.Decide(solutionId);
             game.Click("E-Mail_Button");
             Assert.Equal(arrives, MailList(game).Any(m => m.StartsWith("Grüner Strom für Ihre Server")));
             Assert.Empty(game.Errors);
@@ -135,7 +114,7 @@ public class MailTests
         using (Game game = Game.Started())
         {
             Game.Global<StoryPhaseOne>().CurrentDateTime = new DateTime(2025, 9, 1, 23, 59, 0);
-            Decide(game, "S_Select_Provider_Meso");
+            game.Decide("S_Select_Provider_Meso");
             game.Click("E-Mail_Button");
             // 02.09. is later than 18.08. although it sorts first as text.
             Assert.Equal("Provider oder Cloud? | 02.09.2025,  09:00 | Von: Paul Seidel", MailList(game)[0]);
@@ -203,10 +182,10 @@ public class MailTests
         using (Game game = Game.Started())
         {
             game.Click("E-Mail_Button");
-            ClickLine(game, "Sie haben gewonnen!!!");
+            game.ClickLine("Sie haben gewonnen!!!");
             game.Click("SpamButton");
             game.Click("BackButton");
-            Decide(game, "S_Select_Provider_Meso");
+            game.Decide("S_Select_Provider_Meso");
             game.Click("E-Mail_Button");
             Assert.DoesNotContain(MailList(game), m => m.StartsWith("Sie haben gewonnen!!!"));
             game.Click("Spam");

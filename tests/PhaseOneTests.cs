@@ -11,13 +11,6 @@ public class PhaseOneTests
 
     private static string Text(Transform t) => t.GetComponent<TextMeshProUGUI>().text;
 
-    /// <summary>Clicks the line of the last listing that contains the text.</summary>
-    private static void ClickLine(Game game, string text)
-    {
-        string line = game.Show().Split('\n').First(l => l.Contains(text));
-        Assert.Equal("", game.Commands.Run("click " + line.Split('.')[0]));
-    }
-
     private static void Take(Game game, string solutionId)
     {
         game.Click(solutionId + "_Button");
@@ -109,7 +102,7 @@ public class PhaseOneTests
 
             // The FCorp tip mail reveals a solution while the task list is closed.
             game.Click("E-Mail_Button");
-            ClickLine(game, "Tipp: FCorp");
+            game.ClickLine("Tipp: FCorp");
             Assert.True(Game.Find("Aufgaben").transform.Find("UnreadIndicator").gameObject.activeSelf);
             Assert.Contains("Neue Lösung entdeckt!", game.Show());
             game.Click("Aufgaben");
@@ -152,7 +145,7 @@ public class PhaseOneTests
         using (Game game = Game.Started())
         {
             game.Click("E-Mail_Button");
-            ClickLine(game, "Tipp: FCorp");
+            game.ClickLine("Tipp: FCorp");
             game.Click("Aufgaben");
             game.Wait(1.1f);
             Take(game, "S_Select_Provider_Meso");
