@@ -28,9 +28,6 @@ namespace UnityEngine
             public Coroutine handle = new Coroutine();
         }
 
-        /// <summary>Root objects of the scene in order.</summary>
-        public static IReadOnlyList<GameObject> RootObjects => roots;
-
         /// <summary>Unloads everything, as a fresh start of the program would.</summary>
         public static void Reset()
         {
@@ -358,7 +355,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time >= r.resumeAt - 1e-4f;
                 case WaitWhile w: return !w.predicate();
                 case AsyncOperation op: return op.isDone;
-                case Coroutine c: return c.done;
                 default: return Time.frameCount > r.frame;
             }
         }
