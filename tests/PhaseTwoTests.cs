@@ -34,6 +34,15 @@ public class PhaseTwoTests
         return game;
     }
 
+    /// <summary>Phase two with the DDoS incident drawn first (seed 3) and no further draws.</summary>
+    private static Game DDoS()
+    {
+        Game game = PhaseTwo(c => { c.INCIDENT_FREQUENCY = 2; UnityEngine.Random.InitState(3); });
+        GameSettings.GameConfig.INCIDENT_FREQUENCY = 1000;
+        game.Wait(2.1f);
+        return game;
+    }
+
     private static string Card(string prereq, string effects) =>
         $"{{'id': 'E_Test', 'prereqs': [{{'typeString': {prereq}}}], 'effects': [{effects}]}}";
 
@@ -156,10 +165,8 @@ public class PhaseTwoTests
     [Fact]
     public void AnIncidentPausesOffersItsAffordableResponsesAndStaysPendingWhenMinimised()
     {
-        using (Game game = PhaseTwo(c => { c.INCIDENT_FREQUENCY = 2; UnityEngine.Random.InitState(3); }))
+        using (Game game = DDoS())
         {
-            GameSettings.GameConfig.INCIDENT_FREQUENCY = 1000;
-            game.Wait(2.1f);
             StoryPhaseTwo p2 = Game.Global<StoryPhaseTwo>();
             string show = game.Show();
             Assert.Contains("Title: DDoS-Angriff", show);
@@ -194,10 +201,8 @@ public class PhaseTwoTests
     [Fact]
     public void AnUnansweredIncidentRunsOutToItsFirstResponse()
     {
-        using (Game game = PhaseTwo(c => { c.INCIDENT_FREQUENCY = 2; UnityEngine.Random.InitState(3); }))
+        using (Game game = DDoS())
         {
-            GameSettings.GameConfig.INCIDENT_FREQUENCY = 1000;
-            game.Wait(2.1f);
             game.Click("MinimizeButton");
             StoryPhaseTwo p2 = Game.Global<StoryPhaseTwo>();
             int users = p2.Users;
