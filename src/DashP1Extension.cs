@@ -17,7 +17,6 @@ public class DashP1Extension : MonoBehaviour
 
     private StoryPhaseOne storyManager;
 
-    private GameObject dialog;
     private GameObject moreToUncoverIndicator;
 
     // Start is called before the first frame update
@@ -130,12 +129,10 @@ public class DashP1Extension : MonoBehaviour
 
     private void showSolutionConfirmDialog(StorySolution solution)
     {
-        dialog = Instantiate(solutionConfirmPrefab);
+        GameObject dialog = Instantiate(solutionConfirmPrefab);
         dialog.transform.Find("Canvas/PopupFrame/SolutionTitle").gameObject.GetComponentInChildren<TextMeshProUGUI>().text = solution.title;
         dialog.transform.Find("Canvas/PopupFrame/SolutionText").gameObject.GetComponentInChildren<TextMeshProUGUI>().text = solution.longDescription != null ? solution.longDescription : solution.description;
         dialog.transform.Find("Canvas/PopupFrame/SolutionCost").gameObject.GetComponentInChildren<TextMeshProUGUI>().text = string.Format("Kosten:\t{0}€", solution.solutionCostMoney);
-        // The lambdas capture the field dialog. Opening a second dialog before closing the first
-        // changes which object these buttons destroy.
         dialog.transform.Find("Canvas/PopupFrame/ButtonGroup/Yes_Button").GetComponent<Button>().onClick.AddListener(() => confirmDialogYes(solution, dialog));
         dialog.transform.Find("Canvas/PopupFrame/ButtonGroup/No_Button").GetComponent<Button>().onClick.AddListener(() => confirmDialogClose(dialog));
     }

@@ -59,9 +59,8 @@ public class DashP2Base : MonoBehaviour, IOpenableDashboard
     void Update()
     {
         UsersValue.GetComponent<TextMeshProUGUI>().text = StoryPhaseTwo.Users.ToString();
-        // A "+" is shown only while the rating is above the leave threshold. Otherwise
-        // UsersPerCycle is shown as it is, and it is expected to carry its own minus sign.
-        UserRateValue.GetComponent<TextMeshProUGUI>().text = $"{(StoryPhaseTwo.Rating > GameConfiguration.GameSettings.GameConfig.RATING_USER_LEAVE_THRESHOLD ? "+" : "")}{StoryPhaseTwo.UsersPerCycle} / Tag";
+        // The sign follows the leave threshold, as UserInterval does; the count is shown by its size.
+        UserRateValue.GetComponent<TextMeshProUGUI>().text = $"{(StoryPhaseTwo.Rating > GameConfiguration.GameSettings.GameConfig.RATING_USER_LEAVE_THRESHOLD ? "+" : "-")}{Mathf.Abs(StoryPhaseTwo.UsersPerCycle)} / Tag";
         // The sign is followed by a space, so a positive income reads as "+ 50 / Tag". Zero and
         // negative values get no prefix.
         IncomeValue.GetComponent<TextMeshProUGUI>().text = $"{(StoryPhaseTwo.IncomePerCycle > 0 ? "+" : "")} {StoryPhaseTwo.IncomePerCycle} / Tag";

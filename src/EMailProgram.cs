@@ -319,6 +319,7 @@ public class EMailProgram : MonoBehaviour
             {
                 if (!Spam.Contains(emailMessage))
                 {
+                    TooltipSpam.GetComponentInChildren<TextMeshProUGUI>().text = "In den Spam-Ordner verschoben";
                     Spam.Add(emailMessage);
                     Inbox.Remove(emailMessage);
                     Sent.Remove(emailMessage);

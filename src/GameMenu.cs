@@ -15,6 +15,8 @@ public class GameMenu : MonoBehaviour
     public GameObject ButtonEntscheidung;
 
     public GameObject TooltipSpam;
+
+    private bool timePausedBeforeMenu;
    
     private void Start()
     {
@@ -28,6 +30,7 @@ public class GameMenu : MonoBehaviour
         // StoryPhaseTwo is null.
         if (ProgramSupervisor.instance.StoryPhaseTwo != null)
         {
+            timePausedBeforeMenu = ProgramSupervisor.instance.StoryPhaseTwo.TimePaused;
             ProgramSupervisor.instance.StoryPhaseTwo.PauseTime(true);
         }
     }
@@ -36,9 +39,9 @@ public class GameMenu : MonoBehaviour
     {
         if (ProgramSupervisor.instance.StoryPhaseTwo != null)
         {
-            // Closing the menu always resumes time, even if the player had paused before opening
-            // it.
-            ProgramSupervisor.instance.StoryPhaseTwo.PauseTime(false);
+            // Closing the menu leaves time as it was before the menu opened, so a pause or an
+            // ended phase two stays stopped.
+            ProgramSupervisor.instance.StoryPhaseTwo.PauseTime(timePausedBeforeMenu);
         }
     }
 

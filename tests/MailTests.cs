@@ -37,6 +37,10 @@ public class MailTests
             shown = game.Show();
             Assert.Contains("[SpamButton] Kein Spam", shown);
             Assert.Contains("Text: In den Spam-Ordner verschoben", shown);
+            game.Click("SpamButton");
+            Assert.Contains("Text: In den Posteingang verschoben", game.Show());
+            game.Click("SpamButton");
+            Assert.Contains("Text: In den Spam-Ordner verschoben", game.Show());
             game.Click("BackButton");
             Assert.Equal(2, MailList(game).Length);
             Assert.DoesNotContain(MailList(game), m => m.StartsWith("Tipp: FCorp"));

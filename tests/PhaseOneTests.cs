@@ -116,6 +116,12 @@ public class PhaseOneTests
             Assert.Contains("SolutionTitle: Meso\n", shown);
             Assert.Contains("SolutionText: Meso ist ein mittelgroßer Anbieter", shown);
             Assert.Contains("SolutionCost: Kosten:\t3€\n", shown);
+            // with two dialogs open, each one's "Nein" closes that one
+            game.Click("S_Select_Provider_GreenHills_Button");
+            game.ClickLine("Nein");
+            shown = game.Show();
+            Assert.DoesNotContain("SolutionTitle: Meso\n", shown);
+            Assert.Contains("SolutionTitle: Green Hills\n", shown);
             game.Click("Nein");
             Assert.Null(Game.Find("SolutionConfirm(Clone)"));
             Assert.Equal(13, Game.Global<StoryPhaseOne>().AvailableMoney);
@@ -206,6 +212,11 @@ public class PhaseOneTests
             Assert.True(phaseTwo.TimePaused);
             game.Click("MenuClose");
             Assert.False(phaseTwo.TimePaused);
+            // a pause of the player's own stays when the menu closes
+            game.Click("PauseButton");
+            game.Click("Menü");
+            game.Click("MenuClose");
+            Assert.True(phaseTwo.TimePaused);
 
             game.Click("Menü");
             game.Click("Beenden");

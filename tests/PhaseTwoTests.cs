@@ -295,7 +295,7 @@ public class PhaseTwoTests
             Assert.Equal(3, p2.UsersPerCycle);
             tester.value = 0.25f;
             game.Wait(0.1f);
-            Assert.Contains("UserRate: 1 / Tag", game.Show());
+            Assert.Contains("UserRate: -1 / Tag", game.Show());
             int users = p2.Users;
             game.Wait(3f);
             Assert.Equal(users - 1, p2.Users);
