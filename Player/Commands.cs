@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The player's side of the engine: lists what is visible and passes on clicks, pointer moves and
-/// page queries. Each command is followed by one frame of 1/30 s.
+/// page queries and moves sliders. Each command is followed by one frame of 1/30 s.
 /// </summary>
 public class Commands
 {
@@ -50,6 +50,10 @@ public class Commands
                 string[] target = argument.Split(' ', 2);
                 output = Act(target[0], go => Query(go, target.Length > 1 ? target[1] : ""));
                 break;
+            case "slide":
+                string[] slider = argument.Split(' ', 2);
+                output = Act(slider[0], go => Slide(go, slider.Length > 1 ? slider[1] : ""));
+                break;
             case "wait":
                 Wait(float.Parse(argument, CultureInfo.InvariantCulture));
                 break;
@@ -71,7 +75,7 @@ public class Commands
         for (int i = Mathf.RoundToInt(seconds / FrameTime); i > 0; i--) Engine.Step(FrameTime);
     }
 
-    /// <summary>Active objects on screen that have a text, a button or a page, numbered.</summary>
+    /// <summary>Active objects on screen that have a text, a button, a page, a slider or a sprite, numbered.</summary>
     public string Show()
     {
         shown = Engine.ActiveObjects().Where(go => Visible(go) && Describe(go) != null).ToList();
@@ -92,16 +96,19 @@ public class Commands
     private static string Describe(GameObject go)
     {
         Button button = go.GetComponent<Button>();
+        Sprite sprite = go.GetComponent<Image>()?.sprite;
         if (button != null)
         {
-            return $"[{go.name}] {Label(go)}{(button.interactable ? "" : " (gesperrt)")}";
+            return $"[{go.name}] {Label(go)}{(sprite == null ? "" : " (Bild: " + sprite.name + ")")}{(button.interactable ? "" : " (gesperrt)")}";
         }
         if (go.GetComponent<Toggle>() is Toggle toggle) return $"[{go.name}] {(toggle.isOn ? "an" : "aus")}";
         if (go.GetComponent<WebBrowser2D>() is WebBrowser2D browser && browser.Url != null)
             return $"{go.name}: Seite {Path.GetRelativePath(Application.streamingAssetsPath, browser.Url)}{(browser.Response == null ? "" : " Antwort: " + browser.Response)}";
         string text = go.GetComponent<TextMeshProUGUI>()?.text ?? go.GetComponent<Text>()?.text;
         bool insideButton = go.transform.parent != null && go.transform.parent.GetComponent<Button>() != null;
-        return string.IsNullOrEmpty(text) || insideButton ? null : $"{go.name}: {text}";
+        if (go.GetComponent<Slider>() is Slider slider) return $"{go.name}: {slider.value:0.##}";
+        if (!string.IsNullOrEmpty(text) && !insideButton) return $"{go.name}: {text}";
+        return sprite == null ? null : $"{go.name}: {sprite.name}";
     }
 
     /// <summary>Finds N of the last listing or the first visible object of that name (or a button of that label).</summary>
@@ -151,6 +158,15 @@ public class Commands
             foreach (T handler in handlers) send(handler);
             return "";
         }
+        return "";
+    }
+
+    /// <summary>Sets a slider's value, from 0 to 1, as a drag does.</summary>
+    private static string Slide(GameObject go, string value)
+    {
+        Slider slider = go.GetComponent<Slider>();
+        if (slider == null) return $"Kein Schieberegler: {go.name}\n";
+        slider.value = float.Parse(value, CultureInfo.InvariantCulture);
         return "";
     }
 

@@ -305,6 +305,7 @@ public static class Scene
         GameObject go = MakeButton(name, parent, null);
         go.AddComponent<MessageIndicatorController>();
         GameObject indicator = MakeImage("UnreadIndicator", go.transform, false);
+        indicator.GetComponent<Image>().sprite = Blank("Neu");
         Label("UnreadMessagesNumber", indicator.transform, "");
         return go;
     }

@@ -17,7 +17,7 @@ public class ChatTests
     {
         using (Game game = Game.Started())
         {
-            Assert.Contains("[Chat_Button] 1\n", game.Show());
+            Assert.Contains("[Chat_Button] 1 (Bild: Chat)\n", game.Show());
             game.Click("Chat_Button");
             Assert.Equal(new[] { "Jonas Lindner", "Paul Seidel" }, Contacts(game));
             Assert.Equal("Jonas Lindner", Contact("Jonas Lindner").Find("Picture").GetComponent<Image>().sprite.name);
@@ -28,7 +28,7 @@ public class ChatTests
             string shown = game.Show();
             Assert.Contains("Text: Hallo und willkommen an Bord! Ich bin Jonas, der Gründer von PictureIT.", shown);
             Assert.Contains("Text: Als Erstes brauchen wir einen Hosting-Anbieter. Die Anbieter findest du im Browser.", shown);
-            Assert.Contains("[Chat_Button] \n", shown);
+            Assert.Contains("[Chat_Button]  (Bild: Chat aktiv)\n", shown);
             Assert.False(Contact("Jonas Lindner").Find("UnreadIndicator").gameObject.activeSelf);
 
             // Paul's chat opens with the player's own message and never counted as unread.
@@ -36,7 +36,7 @@ public class ChatTests
             shown = game.Show();
             Assert.Contains("Text: Hallo Paul, kannst du mir bei der Wahl des Anbieters helfen?", shown);
             Assert.DoesNotContain("Hallo und willkommen an Bord!", shown);
-            Assert.Contains("[Chat_Button] \n", shown);
+            Assert.Contains("[Chat_Button]  (Bild: Chat aktiv)\n", shown);
             Assert.Empty(game.Errors);
         }
     }
@@ -90,7 +90,7 @@ public class ChatTests
             // The mail sound is exclusive: the chat sound follows it.
             game.Wait(0.7f);
             Assert.True(chatSound.isPlaying);
-            Assert.Contains("[Chat_Button] 2\n", game.Show());
+            Assert.Contains("[Chat_Button] 2 (Bild: Chat)\n", game.Show());
 
             game.Decide("S_Find_Hosting_Model_Cloud");
             game.Click("Chat_Button");

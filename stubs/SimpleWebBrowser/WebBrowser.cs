@@ -15,12 +15,13 @@ namespace SimpleWebBrowser
         /// <summary>The page file last loaded.</summary>
         public string Url { get; private set; }
         public string Page { get; private set; }
-        /// <summary>The last answer sent to the page.</summary>
+        /// <summary>The answer sent to the page for its last query; none for a new page or query.</summary>
         public string Response { get; private set; }
 
         public void ChangeWebsite(string url)
         {
             Url = url;
+            Response = null;
             if (File.Exists(url))
             {
                 Page = File.ReadAllText(url);
@@ -35,7 +36,11 @@ namespace SimpleWebBrowser
         public void RespondToJSQuery(string response) => Response = response;
 
         /// <summary>What the page script does to send a query.</summary>
-        public void SendJSQuery(string query) => OnJSQuery?.Invoke(query);
+        public void SendJSQuery(string query)
+        {
+            Response = null;
+            OnJSQuery?.Invoke(query);
+        }
     }
 
     /// <summary>The same component in its 3D form.</summary>

@@ -24,7 +24,7 @@ namespace UnityEngine.Networking
                 byte[] png = File.ReadAllBytes(path);
                 // A PNG holds its width and height big-endian at bytes 16 and 20.
                 int Read(int at) => png.Length < at + 4 ? 0 : (png[at] << 24) | (png[at + 1] << 16) | (png[at + 2] << 8) | png[at + 3];
-                texture = new Texture2D(Read(16), Read(20));
+                texture = new Texture2D(Read(16), Read(20)) { name = Path.GetFileNameWithoutExtension(path) };
             }
             else
             {
