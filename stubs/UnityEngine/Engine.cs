@@ -290,10 +290,15 @@ namespace UnityEngine
         private static void Call(Behaviour b, string message)
         {
             MethodInfo m = FindMethod(b.GetType(), message);
-            if (m == null) return;
+            if (m != null) Invoke(m, b, null);
+        }
+
+        /// <summary>Calls a method by reflection and logs its own exception, not the reflection wrapper.</summary>
+        internal static void Invoke(MethodInfo m, object target, object[] args)
+        {
             try
             {
-                m.Invoke(b, null);
+                m.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {

@@ -34,17 +34,8 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             foreach ((object target, MethodInfo method, object[] args) in persistent.ToArray())
-            {
                 // A listener's exception is logged as its own, and the next listeners still run.
-                try
-                {
-                    if (!(target is Object o) || o) method.Invoke(target, args);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException);
-                }
-            }
+                if (!(target is Object o) || o) Engine.Invoke(method, target, args);
             foreach (UnityAction call in listeners.ToArray()) call();
         }
 
