@@ -187,8 +187,9 @@ public class ChatProgram : MonoBehaviour
             {
                 currentChat.currentMessage = currentChat.Messages[currentChat.currentMessageId];
                 // A message shows only if its Filter contains every active filter tag; with no
-                // tags active, all messages pass.
-                if (currentChat.currentFilter.Count == 0 || currentChat.currentMessage.Filter.Intersect(currentChat.currentFilter).Count() == currentChat.currentFilter.Count)
+                // tags active, all messages pass. An answer of a group already answered is passed over.
+                if ((currentChat.currentFilter.Count == 0 || currentChat.currentMessage.Filter.Intersect(currentChat.currentFilter).Count() == currentChat.currentFilter.Count)
+                    && !(currentChat.currentMessage.IsAnswer && arrayNumber.Contains(currentChat.currentMessage.numberFilter)))
                 {
                     if (currentChat.currentMessage.IsAnswer)
                     {
@@ -230,7 +231,7 @@ public class ChatProgram : MonoBehaviour
         {
             if (currentChat.currentFilter.Count == 0 || currentMessage.Filter.Intersect(currentChat.currentFilter).Count() == currentChat.currentFilter.Count)
             {
-                // Remembers where each option sits, so choosing it resumes from there.
+                // Remembers where each option sits, so choosing it resumes after it.
                 currentMessage.MessageId = currentMessageId;
 
                 // if the number isn't equal to zero, and is not in the arrayNumber then add it to the answerOptions
@@ -272,10 +273,10 @@ public class ChatProgram : MonoBehaviour
             ChatMessage answer = answerOptions[((answerId % answerOptions.Count) + answerOptions.Count) % answerOptions.Count];
             CreateMessage(answer);
 
-            // The loop in ShowChat then increments past the chosen answer, and the following
-            // messages are filtered by the tags it adds.
-            currentChat.currentMessageId = answer.MessageId;
-            currentChat.currentFilter.AddRange(answer.AddsFilter);
+            // The loop in ShowChat then goes on after the chosen answer, and the following
+            // messages are filtered by the tags it adds; each tag is kept once.
+            currentChat.currentMessageId = answer.MessageId + 1;
+            currentChat.currentFilter.AddRange(answer.AddsFilter.Except(currentChat.currentFilter));
 
             ResetAnswers();
 

@@ -79,6 +79,9 @@ public class EMailProgram : MonoBehaviour
     void OnEnable()
     {
         showFolder(Folder.Inbox);
+        InboxButton.GetComponent<Image>().color = SelectedColor;
+        SentButton.GetComponent<Image>().color = NormalColor;
+        SpamButton.GetComponent<Image>().color = NormalColor;
         EMailList.SetActive(true);
         EMailArea.GetComponent<EMailArea>().ShowEMailArea(false);
         TooltipSpam.SetActive(false);
@@ -120,13 +123,13 @@ public class EMailProgram : MonoBehaviour
         {
             // In phase two the full game date and time replace the mail's date; in phase one only
             // the day is replaced and the clock time after the first comma is kept, e.g.
-            // "01.03.2020, 09:15" on day 05.03.2020 gives the short date of that day plus "
+            // "01.03.2020, 09:15" on day 05.03.2020 gives "05.03.2020" plus "
             // 09:15". A stored date without a comma throws here.
             mail.Date = StoryManager.CurrentDateTime.ToString("dd.MM.yyyy, HH:mm");
         }
         else
         {
-            mail.Date = StoryManager.CurrentDateTime.Date.ToShortDateString() + ", " + mail.Date.Split(',')[1];
+            mail.Date = StoryManager.CurrentDateTime.ToString("dd.MM.yyyy") + ", " + mail.Date.Split(',')[1];
         }
 
         Inbox.Add(mail);

@@ -43,11 +43,11 @@ public class LessonsLearnedController : MonoBehaviour
     /// <param name="defeatText">Text describing the defeat, shown to player</param>
     public void RegisterDefeatPossibility(string eventId, string defeatText)
     {
-        // Registering an id again overwrites its text but still adds a second "???" container with
-        // the same name. Find then returns only one of them.
+        // Registering an id again overwrites its text; its "???" container already exists.
         if (possibleDefeats.ContainsKey(eventId))
         {
             possibleDefeats[eventId] = defeatText;
+            return;
         }
         else
         {
@@ -90,9 +90,10 @@ public class LessonsLearnedController : MonoBehaviour
             Load();
             foreach (var s in revealedDefeats)
             {
-                // A saved id with no registered container makes Find return null here. An id that
-                // is in the set but not in possibleDefeats throws when its text is looked up.
-                Content.transform.Find(s).GetComponentInChildren<TMPro.TextMeshProUGUI>().text = possibleDefeats[s];
+                // A saved id that this run did not register has no container and is passed over;
+                // it stays in the set, so Save keeps it.
+                if (possibleDefeats.ContainsKey(s))
+                    Content.transform.Find(s).GetComponentInChildren<TMPro.TextMeshProUGUI>().text = possibleDefeats[s];
             }
             foreach (Transform child in Content.transform)
             {

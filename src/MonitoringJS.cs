@@ -29,9 +29,12 @@ public class MonitoringLogMessage : System.IComparable<MonitoringLogMessage>
     public string hint;
     public MonitoringLogMessage(string resource = "", string severity = "", string message = "", string hint = "")
     {
-        // The constructor keeps only the date and message; resource, severity and hint stay null.
+        // The date is written as dd.MM.yyyy, the de-DE form CompareTo parses, under any culture.
         // It also adds itself to the monitoring log list as a side effect.
-        this.date = ProgramSupervisor.instance.StoryManager.CurrentDateTime.ToShortDateString();
+        this.date = ProgramSupervisor.instance.StoryManager.CurrentDateTime.ToString("dd.MM.yyyy");
+        this.resource = resource;
+        this.severity = severity;
+        this.hint = hint;
         this.message = message ;     
         ProgramSupervisor.instance.MonitoringProgram.logs.Add(this);
     }
@@ -50,8 +53,7 @@ public class MonitoringLogMessage : System.IComparable<MonitoringLogMessage>
 
     public int CompareTo(MonitoringLogMessage other)
     {
-        // Dates are parsed as de-DE, so ToShortDateString must produce that format under the
-        // current culture or Parse can throw or misorder the entries.
+        // Dates are parsed as de-DE, the form the constructor writes.
         System.DateTime firstDate = System.DateTime.Parse(this.date, System.Globalization.CultureInfo.CreateSpecificCulture("de-DE"));
         System.DateTime secondDate = System.DateTime.Parse(other.date, System.Globalization.CultureInfo.CreateSpecificCulture("de-DE"));
         return System.DateTime.Compare(firstDate, secondDate);

@@ -49,7 +49,7 @@ public class StoryPhaseOne : MonoBehaviour
         this.story = LoadStory(GameConfiguration.GameSettings.GameConfig.PATH_P1_STORY);
         // The first problem is the successor of the "StoryBegin" node, not that node itself.
         CurrentProblem = getNextProblem("StoryBegin");
-        this.CurrentDateTime = DateTime.Parse(GameConfiguration.GameSettings.GameConfig.START_DATE);
+        this.CurrentDateTime = DateTime.Parse(GameConfiguration.GameSettings.GameConfig.START_DATE, System.Globalization.CultureInfo.CreateSpecificCulture("de-DE"));
 
         StartScreen.SetActive(true);
     }
@@ -64,6 +64,9 @@ public class StoryPhaseOne : MonoBehaviour
         {
             Debug.LogWarning("WARNING: Story seems to be empty");
         }
+
+        // One list for all problems, so a prereq that two nodes share is found.
+        List<string> usedPrereqs = new List<string>();
 
         // load story problems and store inside a Dictionary for easier access
         foreach (StoryProblem problem in loadedStory.storyNodes)
@@ -96,10 +99,6 @@ public class StoryPhaseOne : MonoBehaviour
                 }
             }
 
-            // The list is new for every problem, so repeated prereqs are only found within one
-            // node's space-separated list.
-            List<string> usedPrereqs = new List<string>();
-
             // exclude end if it had prereq, as no other nodes link to this node and it would be misleading
             if (problem.prereq != null && problem.id != "StoryEnd")
             {
@@ -130,6 +129,7 @@ public class StoryPhaseOne : MonoBehaviour
         if (solution == null)
         {
             Debug.LogError("ERROR: Solution '" + solutionID + "' could not be found");
+            return;
         }
 
         switch (e)

@@ -100,7 +100,7 @@ public class StoryPhaseTwo : MonoBehaviour
         {
             // Quadratic in the rating, scaled by userRateMultMod. Rating 3 gives -0.9 + 13.05 -
             // 9.25 = 2.9, rounded to 3 users per cycle; rating 5 gives -2.5 + 21.75 - 9.25 = 10.
-            // Near rating 2.2 the value rounds to 0, so UserInterval divides by zero.
+            // Near rating 2.2 the value rounds to 0.
             return Mathf.RoundToInt((-0.1f * Mathf.Pow(Rating, 2) + 4.35f * Rating - 9.25f) * userRateMultMod);
         }
     }
@@ -108,10 +108,9 @@ public class StoryPhaseTwo : MonoBehaviour
     {
         get
         {
-            // Seconds between two user changes; a negative rate spaces them like a positive one.
-            // Both operands may be ints, in which case this is integer division and a zero
-            // UsersPerCycle throws; as floats it gives infinity, and the countdown never reaches zero.
-            return GameConfiguration.GameSettings.GameConfig.CYCLE_LENGTH / Mathf.Abs(UsersPerCycle);
+            // Seconds between two user changes; a negative rate spaces them like a positive one,
+            // and a rate that rounds to 0 gives one change a cycle, so the countdown always ends.
+            return GameConfiguration.GameSettings.GameConfig.CYCLE_LENGTH / Mathf.Max(1, Mathf.Abs(UsersPerCycle));
         }
     }
     public bool TimePaused 
@@ -174,6 +173,7 @@ public class StoryPhaseTwo : MonoBehaviour
     private int users;
     private int incomePerCycle;
     private float incomeMod = 1f;
+    private float incomeBonus = 0f;
     private int cycleCount = 0;
     private float userRateMultMod = 1f;
 
@@ -236,9 +236,9 @@ public class StoryPhaseTwo : MonoBehaviour
         ProgramSupervisor.DashboardP2.ratingTester.transform.Find("ratings_short").GetComponent<TextMeshProUGUI>().text = $"Rating is {Rating}: {(Rating > GameConfiguration.GameSettings.GameConfig.RATING_USER_LEAVE_THRESHOLD ? "+" : "-")}1 User every {UserInterval:0.##}s";
         ProgramSupervisor.DashboardP2.ratingTester.transform.Find("ratings_detail").GetComponent<TextMeshProUGUI>().text = GetRatingsList();
 
-        // Recomputed every frame from the current users. Any "+" MONEY_RATE change written
-        // straight into incomePerCycle lasts only until the next frame; only incomeMod persists.
-        incomePerCycle = (int) (incomeMod * incomePerUser * Users);
+        // Recomputed every frame from the current users, incomeMod ("*" MONEY_RATE) and
+        // incomeBonus ("+" MONEY_RATE).
+        incomePerCycle = (int) (incomeMod * incomePerUser * Users + incomeBonus);
         
         // The cycle and user checks run before the countdowns are decremented, so a countdown that
         // hits zero is handled one frame later. They also run while time is paused.
@@ -626,7 +626,7 @@ public class StoryPhaseTwo : MonoBehaviour
                 if ((string) param1 == "*")
                     incomeMod *= (float) param2;
                 else
-                    incomePerCycle = (int) (incomePerCycle + param2);
+                    incomeBonus += (float) param2;
                 break;
             case StatEffectType.USER:
                 if ((string) param1 == "*")
@@ -656,7 +656,8 @@ public class StoryPhaseTwo : MonoBehaviour
                     // 3 stores -2, and the revert adds 2 back, clamped.
                     param2 = setRating - newUserRating;
                     newUserRating = setRating;
-                    effect.type = StatEffectType.RATING_MOD;
+                    // A copy, so the card's own effect stays RATING_SET for its next draw.
+                    effect = new StatEffect(StatEffectType.RATING_MOD, effect.Title, effect.duration, 0f, effect.parameters);
 
                     Debug.Log("newUserRating: " + newUserRating);
                 }catch(Exception e)

@@ -71,13 +71,13 @@ public class SystemNotificationController : MonoBehaviour
         countdownDisplay = GameConfiguration.GameSettings.GameConfig.MESSAGE_PREVIEW_DISPLAY_TIME;
 
         // The image and every text child are faded separately, since each graphic keeps its own
-        // cross-fade alpha.
+        // cross-fade alpha. The container is active first, so its texts are found.
+        MessagePreviewContainer.SetActive(true);
         MessagePreviewContainer.GetComponent<Image>().CrossFadeAlpha(1, GameConfiguration.GameSettings.GameConfig.MESSAGE_PREVIEW_FADE_IN_DURATION, false);
         foreach (TextMeshProUGUI text in MessagePreviewContainer.GetComponentsInChildren<TextMeshProUGUI>())
         {
             text.CrossFadeAlpha(1, GameConfiguration.GameSettings.GameConfig.MESSAGE_PREVIEW_FADE_IN_DURATION, false);
         }
-        MessagePreviewContainer.SetActive(true);
     }
     #endregion
 

@@ -66,13 +66,14 @@ public class TooltipUser : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     /// </summary>
     private void OnDestroy()
     {
-        //stop counting time of mouse inside this
-        countMouseStillTime = false;
-        if (tooltipController != null)
+        // only while the mouse is over this object the shared tooltip can be its own
+        if (tooltipController != null && countMouseStillTime)
         {
             //hide old possible tooltip
             tooltipController.HideTooltip();
         }
+        //stop counting time of mouse inside this
+        countMouseStillTime = false;
     }
 
     //If the mouse enters an object

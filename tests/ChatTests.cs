@@ -103,6 +103,28 @@ public class ChatTests
         }
     }
 
+    [Fact]
+    public void AChosenAnswerIsNotOfferedAgainNorAreTheOthersOfItsGroup()
+    {
+        using (Game game = Game.Started())
+        {
+            game.Click("Chat_Button");
+            game.Click("Jonas Lindner");
+            game.Click("AnswerButton");
+            string shown = game.Show();
+            Assert.Contains("Text: Super, ich bin gespannt!", shown);
+            Assert.DoesNotContain("[AnswerButton]", shown);
+
+            game.Click("Paul Seidel");
+            Assert.Contains("[AnswerButton] Danke, dann vergleiche ich Meso und Green Hills.", game.Show());
+            game.Click("AnswerButton");
+            shown = game.Show();
+            Assert.Contains("Text: Gern. Melde dich, wenn du Fragen hast.", shown);
+            Assert.DoesNotContain("[AnswerButton]", shown);
+            Assert.Empty(game.Errors);
+        }
+    }
+
     [Theory]
     [InlineData("S_Find_Hosting_Model_Cloud", "S_Cloud_Hosting_Model_Public", new[] { "Jonas Lindner", "Julia Sommer" })]
     [InlineData("S_Find_Hosting_Model_Provider", "S_Hosting_Provider_Service_Model_Shared", new[] { "Jonas Lindner" })]

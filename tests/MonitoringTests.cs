@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using GameConfiguration;
 using SerializableData;
 using TMPro;
@@ -7,10 +9,10 @@ using Xunit;
 
 public class MonitoringTests
 {
-    /// <summary>Phase two launched with the Phase2Button and its monitoring opened; with money, one card gives that much after 1 s.</summary>
-    private static Game Monitoring(Action<GameSettings> settings, int money = 0)
+    /// <summary>Phase two launched with the Phase2Button and its monitoring opened; with money, one card gives that much after 1 s; the culture is the machine's, if given.</summary>
+    private static Game Monitoring(Action<GameSettings> settings, int money = 0, string culture = null)
     {
-        Game game = new Game();
+        Game game = new Game(culture == null ? null : _ => CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo(culture));
         game.Wait(1.1f);
         game.Click("StartScreenClose");
         game.Click("Aufgaben");
@@ -69,6 +71,19 @@ public class MonitoringTests
             string[] lines = Game.Get<TextMeshProUGUI>("LogText").text.Split('\n', StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal("19.08.2025\tWarnung: Systemlast liegt über 80%. Leistungsupgrade empfohlen.", lines[0]);
             Assert.StartsWith("18.08.2025\t", lines[lines.Length - 1]);
+            Assert.Empty(game.Errors);
+        }
+    }
+
+    [Fact]
+    public void LogsAreDatedAndSortedAsInGermanUnderAMonthFirstCulture()
+    {
+        using (Game game = Monitoring(c => c.SERVER_RAM_INITIAL_CAPACITY_GB = 4, culture: "en-US"))
+        {
+            game.Wait(15f);
+            game.Click("Logs_Button");
+            string[] lines = Game.Get<TextMeshProUGUI>("LogText").text.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] { "19.08.2025", "18.08.2025" }, new[] { lines[0], lines[lines.Length - 1] }.Select(l => l.Split('\t')[0]));
             Assert.Empty(game.Errors);
         }
     }

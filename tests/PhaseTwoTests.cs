@@ -222,6 +222,7 @@ public class PhaseTwoTests
     {
         string effects = "{'typeString': 'USER', 'parameters': ['*', '2'], 'duration': 2}, {'typeString': 'MONEY', 'parameters': ['+', '5']}, "
             + "{'typeString': 'MONEY', 'parameters': ['*', '3']}, {'typeString': 'MONEY_RATE', 'parameters': ['*', '1.5'], 'duration': 2}, "
+            + "{'typeString': 'MONEY_RATE', 'parameters': ['+', '7'], 'duration': 2}, "
             + "{'typeString': 'RATING_SET', 'parameters': ['9'], 'duration': 2}, {'typeString': 'USER_RATE', 'parameters': ['*', '2'], 'timeUntilActive': 1, 'duration': 2}";
         string card = Card("'EVENT_CARD'", effects).Replace("'effects'", "'emailId': 'P2_Presseartikel.html', 'effects'");
         using (Game game = PhaseTwo(c => { c.INCIDENT_FREQUENCY = 1; c.CYCLE_LENGTH = 1000; }, events: card))
@@ -232,7 +233,7 @@ public class PhaseTwoTests
             game.Wait(0.6f);
             Assert.Equal(2 * users, p2.Users);
             Assert.Equal(15, p2.Money);
-            Assert.Equal((int)(1.5f * 2 * 2 * users), p2.IncomePerCycle);
+            Assert.Equal((int)(1.5f * 2 * 2 * users) + 7, p2.IncomePerCycle);
             Assert.Equal(5, Private<int>(p2, "newUserRating"));
             Assert.Contains("[E-Mail_Button] 4", game.Show());
             Assert.Equal(rate, p2.UsersPerCycle);
@@ -258,6 +259,21 @@ public class PhaseTwoTests
         {
             game.Wait(1.2f);
             Assert.Equal(new[] { "ArgumentException: " + message }, game.Errors);
+        }
+    }
+
+    [Fact]
+    public void APerpetualCardSetsItsRatingAgainEachTimeItIsDrawn()
+    {
+        string card = Card("'EVENT_CARD'", "{'typeString': 'RATING_SET', 'parameters': ['1'], 'duration': 0.5}").Replace("'effects'", "'perpetual': true, 'effects'");
+        using (Game game = PhaseTwo(c => { c.INCIDENT_FREQUENCY = 1; c.CYCLE_LENGTH = 1000; }, events: card))
+        {
+            game.Wait(1.7f);
+            StoryPhaseTwo p2 = Game.Global<StoryPhaseTwo>();
+            Assert.Equal(3, Private<int>(p2, "newUserRating"));
+            game.Wait(0.5f);
+            Assert.Equal(1, Private<int>(p2, "newUserRating"));
+            Assert.Empty(game.Errors);
         }
     }
 
@@ -299,6 +315,14 @@ public class PhaseTwoTests
             int users = p2.Users;
             game.Wait(3f);
             Assert.Equal(users - 1, p2.Users);
+
+            // a rating whose rate rounds to 0 still changes a user a cycle, so a better one takes over again
+            tester.value = 0.22f;
+            game.Wait(10.5f);
+            tester.value = 0.5f;
+            users = p2.Users;
+            game.Wait(10.5f);
+            Assert.True(p2.Users > users);
         }
     }
 
@@ -351,7 +375,8 @@ public class PhaseTwoTests
     [InlineData(true)]
     public void LessonsLearnedListEachPossibleDefeatAndShowThoseRevealedInEarlierRuns(bool revealedBefore)
     {
-        Action<string> before = dataPath => File.WriteAllText(Path.Combine(dataPath, "RevealedDefeats.txt"), "DEFEAT_Datenleck\n");
+        // DEFEAT_Alt stands for a lesson that this run's cards do not name
+        Action<string> before = dataPath => File.WriteAllText(Path.Combine(dataPath, "RevealedDefeats.txt"), "DEFEAT_Alt DEFEAT_Datenleck\n");
         using (Game game = PhaseTwo(c => c.INCIDENT_FREQUENCY = 1000, revealedBefore ? before : null))
         {
             game.Wait(0.5f);
