@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using GameConfiguration;
 using SerializableData;
 using TMPro;
@@ -83,7 +82,8 @@ public class MonitoringTests
             game.Wait(15f);
             game.Click("Logs_Button");
             string[] lines = Game.Get<TextMeshProUGUI>("LogText").text.Split('\n', StringSplitOptions.RemoveEmptyEntries);
-            Assert.Equal(new[] { "19.08.2025", "18.08.2025" }, new[] { lines[0], lines[lines.Length - 1] }.Select(l => l.Split('\t')[0]));
+            Assert.StartsWith("19.08.2025\t", lines[0]);
+            Assert.StartsWith("18.08.2025\t", lines[lines.Length - 1]);
             Assert.Empty(game.Errors);
         }
     }
