@@ -31,7 +31,7 @@ public class ChatProgram : MonoBehaviour
     /// numberFilter values already shown; options sharing one are hidden so that only one of a
     /// group can be picked.
     /// </summary>
-    private HashSet<int> arrayNumber = new HashSet<int>();
+    private HashSet<int> shownNumberFilters = new HashSet<int>();
     [System.NonSerialized]
     public MessageIndicatorController UnreadMessagesController;
     private int numUnreadChats = 0;
@@ -68,8 +68,8 @@ public class ChatProgram : MonoBehaviour
     {
         ShowActiveChats(newNodeId);
 
-        //empty arrayNumber
-        arrayNumber.Clear();
+        //empty shownNumberFilters
+        shownNumberFilters.Clear();
 
         // The sound plays only if the new node brought unread chats.
         if (numUnreadChats > 0) FindObjectOfType<AudioManager>().PlaySound("ChatNotification");
@@ -171,8 +171,8 @@ public class ChatProgram : MonoBehaviour
         {
             ResetChat();
 
-            //empty arrayNumber
-            arrayNumber.Clear();
+            //empty shownNumberFilters
+            shownNumberFilters.Clear();
 
             currentChat = activeChats[contactName];
             currentContact = contactName;
@@ -189,7 +189,7 @@ public class ChatProgram : MonoBehaviour
                 // A message shows only if its Filter contains every active filter tag; with no
                 // tags active, all messages pass. An answer of a group already answered is passed over.
                 if ((currentChat.currentFilter.Count == 0 || currentChat.currentMessage.Filter.Intersect(currentChat.currentFilter).Count() == currentChat.currentFilter.Count)
-                    && !(currentChat.currentMessage.IsAnswer && arrayNumber.Contains(currentChat.currentMessage.numberFilter)))
+                    && !(currentChat.currentMessage.IsAnswer && shownNumberFilters.Contains(currentChat.currentMessage.numberFilter)))
                 {
                     if (currentChat.currentMessage.IsAnswer)
                     {
@@ -234,8 +234,8 @@ public class ChatProgram : MonoBehaviour
                 // Remembers where each option sits, so choosing it resumes after it.
                 currentMessage.MessageId = currentMessageId;
 
-                // if the number isn't equal to zero, and is not in the arrayNumber then add it to the answerOptions
-                if (currentMessage.numberFilter == 0 || !arrayNumber.Contains(currentMessage.numberFilter))
+                // if the number isn't equal to zero, and is not in the shownNumberFilters then add it to the answerOptions
+                if (currentMessage.numberFilter == 0 || !shownNumberFilters.Contains(currentMessage.numberFilter))
                 {
                     answerOptions.Add(currentMessage);
                 }
@@ -349,10 +349,10 @@ public class ChatProgram : MonoBehaviour
         {
             storyManager.ProcessStoryEvent(StoryEventType.REVEAL_SOLUTION, message.revealStorySolution);
         }
-        //add it to the arrayNumber, if it is not equal to zero
+        //add it to the shownNumberFilters, if it is not equal to zero
         if (message.numberFilter != 0)
         {
-            arrayNumber.Add(message.numberFilter);
+            shownNumberFilters.Add(message.numberFilter);
         }
     }
 

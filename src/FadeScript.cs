@@ -26,7 +26,7 @@ public class FadeScript : MonoBehaviour
     private bool fadeInProgress = false;
     private bool fadeIn = false;
 
-    private bool disbaleWhenDone = false;
+    private bool disableWhenDone = false;
 
     void Start()
     {
@@ -51,9 +51,9 @@ public class FadeScript : MonoBehaviour
         }
     }
 
-    public void startFade(bool fadeIn, bool disbaleWhenDone)
+    public void startFade(bool fadeIn, bool disableWhenDone)
     {
-        this.disbaleWhenDone = disbaleWhenDone;
+        this.disableWhenDone = disableWhenDone;
         this.fadeIn = fadeIn;
         // Fading in counts down from maxTicks to 0 and fading out counts up from 0, so the same
         // formula serves both directions.
@@ -109,7 +109,7 @@ public class FadeScript : MonoBehaviour
             // drawn with full or zero alpha.
             if(this.currentTick < 0 || this.currentTick > this.maxTicks)
             {
-                if(this.disbaleWhenDone)
+                if(this.disableWhenDone)
                     gameObject.SetActive(false);
                 
                 fadeInProgress = false;

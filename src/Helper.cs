@@ -24,8 +24,8 @@ public class Helper
 
                 foreach (string line in lines)
                 {
-                    int hasComment = line.IndexOf("//");
-                    strippedLine += hasComment == -1 ? line.Trim() : line.Substring(0, hasComment).Trim();
+                    int commentStart = line.IndexOf("//");
+                    strippedLine += commentStart == -1 ? line.Trim() : line.Substring(0, commentStart).Trim();
                 }
                 return strippedLine;
             }

@@ -82,7 +82,7 @@ public class LessonsLearnedController : MonoBehaviour
     public void Show(bool show)
     {
         Window.SetActive(show);
-        foreach(var y in Content.transform) Debug.Log(y.ToString());
+        foreach(var child in Content.transform) Debug.Log(child.ToString());
         if (show)
         {
             // Load only adds ids and never clears the set, so reveals from earlier runs stay

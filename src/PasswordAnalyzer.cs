@@ -49,13 +49,13 @@ public class PasswordAnalyzer : MonoBehaviour
             var strReader = new StringReader(result);
             // The API lists hash suffixes in uppercase, while the local hash is written with "x2"
             // as lowercase, hence ToUpper.
-            var last5 = hash.Substring(5).ToUpper();
+            var hashSuffix = hash.Substring(5).ToUpper();
             while (true)
             {
                 string line = strReader.ReadLine();
                 if (line == null)
                     break;
-                if (line.StartsWith(last5))
+                if (line.StartsWith(hashSuffix))
                 {
                     // Each line reads SUFFIX:COUNT, for example
                     // "0018A45C4D1DEF81644B54AB7F969B88D65:10" gives 10.

@@ -268,13 +268,13 @@ public class StoryPhaseOne : MonoBehaviour
     /// </summary>
     public StoryProblem getNextProblem(string currentNodeId)
     {
-        string[] q;
+        string[] successors;
         if (ProblemNodes.ContainsKey(currentNodeId))
         {
-            q = ProblemNodes[currentNodeId].successor;
+            successors = ProblemNodes[currentNodeId].successor;
         } else if (SolutionNodes.ContainsKey(currentNodeId))
         {
-            q = SolutionNodes[currentNodeId].successor;
+            successors = SolutionNodes[currentNodeId].successor;
         } else
         {
             Debug.LogError("No successor to " + currentNodeId + " found");
@@ -283,7 +283,7 @@ public class StoryPhaseOne : MonoBehaviour
 
         // The first matching entry wins, so a node's successors must be ordered from most specific
         // to the fallback.
-        foreach (string nextPotentialNode in q)
+        foreach (string nextPotentialNode in successors)
         {
             string[] nextPotentialNodeSplit = nextPotentialNode.Split(' ');
             // An unknown node id here throws instead of returning null.

@@ -438,7 +438,7 @@ public class StoryPhaseTwo : MonoBehaviour
             // When the reaction time runs out, responses[0] is applied as the default. Its cost is
             // charged even if money goes negative, unlike the button path, which blocks
             // unaffordable choices.
-            TimerObject tmp = new TimerObject(TimerObjectType.PENDING_INCIDENT, incident.title, incident.reactionTime, null, 
+            TimerObject reactionTimer = new TimerObject(TimerObjectType.PENDING_INCIDENT, incident.title, incident.reactionTime, null, 
             () => {
                 // decide for the task with index 0
                 if (incident.noNewUsersWhilePending)
@@ -449,8 +449,8 @@ public class StoryPhaseTwo : MonoBehaviour
                 ExecuteIncidentResponse(incident.responses[0]);
                 SystemNotificationController.QueueMessage($"Reaktionszeit für \"{incident.title}\" abgelaufen. Reaktion \"{incident.responses[0].title}\" wird ausgeführt", "", ()=> {});
             });
-            tmp.data = incident;
-            activeTimers.Add(tmp);
+            reactionTimer.data = incident;
+            activeTimers.Add(reactionTimer);
         }
 
         // The earlier pause state is restored when the dialog closes, so a player who had paused
@@ -942,9 +942,9 @@ public class StoryPhaseTwo : MonoBehaviour
                             }
                         }}
             }}
-            else if(evc.GetType() == typeof(Event)) { Event e_c = (Event) evc;
-                if(e_c.effects != null) {
-                    foreach (StatEffect effect in e_c.effects) {
+            else if(evc.GetType() == typeof(Event)) { Event e = (Event) evc;
+                if(e.effects != null) {
+                    foreach (StatEffect effect in e.effects) {
                         if (effect.typeString == StatEffectType.DEFEAT.ToString()) {
                             LessonsLearnedController.RegisterDefeatPossibility(effect.id, effect.parameters[0]);
                         }
