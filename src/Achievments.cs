@@ -29,7 +29,7 @@ public class Achievments : MonoBehaviour
         this.ProgramSupervisor.Achievments = this;
         StoryManager = this.ProgramSupervisor.StoryManager;
         // Unlocked flags are not serialized, so every achievement starts locked after loading.
-        achievements = JsonUtility.FromJson<AchievementList>(Helper.ReadStreamingAssetFile((GameConfiguration.GameSettings.GameConfig.PATH_ACHIEVEMENTS), true));
+        achievements = JsonUtility.FromJson<AchievementList>(Helper.ReadStreamingAssetFile(GameConfiguration.GameSettings.GameConfig.PATH_ACHIEVEMENTS, true));
         // Only story node ids listed below grant achievements; all other ids just log.
         this.ProgramSupervisor.StoryManager.OnStoryNodeChanged += OnStoryNodeChanged;
     }

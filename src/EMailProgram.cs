@@ -433,7 +433,6 @@ public class EMailProgram : MonoBehaviour
                     htmlBody, @"<.*?>", string.Empty),
                 "\r\n", string.Empty), 
             @"[ ]{2,}", " ");
-        string bodyText = htmlTagsRemoved.Trim();
-        return bodyText;
+        return htmlTagsRemoved.Trim();
     }
 }

@@ -166,10 +166,6 @@ public class MonitoringProgram : MonoBehaviour
         {
             return "";
         }
-        catch (System.Exception)
-        {
-            throw;
-        }
     }
 
     /// <summary>
@@ -191,10 +187,6 @@ public class MonitoringProgram : MonoBehaviour
         catch (System.NullReferenceException)
         {
             return "";
-        }
-        catch (System.Exception)
-        {
-            throw;
         }
     }
 

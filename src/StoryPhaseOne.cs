@@ -240,8 +240,7 @@ public class StoryPhaseOne : MonoBehaviour
     public StorySolution GetSolutionByID(string solutionID)
     {
         StorySolution ret;
-        bool success = SolutionNodes.TryGetValue(solutionID, out ret);
-        if (!success)
+        if (!SolutionNodes.TryGetValue(solutionID, out ret))
         {
             Debug.LogWarning("WARNING: no solution '" + solutionID + "' found");
             return null;
@@ -252,8 +251,7 @@ public class StoryPhaseOne : MonoBehaviour
     public StoryProblem GetProblemByID(string problemID)
     {
         StoryProblem ret;
-        bool success = ProblemNodes.TryGetValue(problemID, out ret);
-        if (!success)
+        if (!ProblemNodes.TryGetValue(problemID, out ret))
         {
             Debug.LogWarning("WARNING: no problem '" + problemID + "' found");
             return null;

@@ -205,7 +205,7 @@ public class StoryPhaseTwo : MonoBehaviour
         users = GameConfiguration.GameSettings.GameConfig.START_USERS;
         timeSpeedMod = GameConfiguration.GameSettings.GameConfig.REGULAR_TIME_MOD;
 
-        OnCycleCompleted += new CycleCompleted(_OnCycleCompleted);
+        OnCycleCompleted += _OnCycleCompleted;
         userIncrementCountdown = UserInterval;
         cycleCountdown = GameConfiguration.GameSettings.GameConfig.CYCLE_LENGTH;
         incidentCountdown = GameConfiguration.GameSettings.GameConfig.INCIDENT_FREQUENCY;
@@ -511,7 +511,7 @@ public class StoryPhaseTwo : MonoBehaviour
                     // The pending reaction timer is removed through timersToRemove, so it is not
                     // destroyed in this click handler. Its fallback response cannot run after the
                     // player has chosen.
-                    timersToRemove.AddRange(activeTimers.FindAll (x => x.data == (Incident) incident && x.type == TimerObjectType.PENDING_INCIDENT));
+                    timersToRemove.AddRange(activeTimers.FindAll (x => x.data == incident && x.type == TimerObjectType.PENDING_INCIDENT));
 
                     Destroy(dialog);
                 });

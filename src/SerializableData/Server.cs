@@ -44,7 +44,7 @@ namespace SerializableData
         /// Ratio in the range 0 to 1, not a percentage. A RamCapacity of 0 gives infinity or NaN
         /// rather than an exception.
         /// </summary>
-        public float RamPercentageUsed { get => RamUsed_GB / (float)RamCapacity; }
+        public float RamPercentageUsed { get => RamUsed_GB / RamCapacity; }
 
         public int StorageCapacity { get; set; }
         public int StorageUsed
