@@ -223,7 +223,7 @@ public class StoryPhaseTwo : MonoBehaviour
         LoadIncidents();
 
         IsActive = true;
-        AddRating(3);
+        AddRating(GameConfiguration.GameSettings.GameConfig.START_RATING);
 
         Achievments.achievmentInstance.AddAchievmentProgress("PIC_StartP2");
     }
